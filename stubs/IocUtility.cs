@@ -1,7 +1,6 @@
 // Stand-in for the I/O framework's IocUtility, which the host installs: the bookkeeping of the
 // VISA and SICL interface names, LUs and board numbers in use, kept in IoRegistry so that it lasts
 // between runs, and the validation of an interface section.
-using System;
 using System.Collections;
 using System.Text.RegularExpressions;
 
