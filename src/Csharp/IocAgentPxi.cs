@@ -39,13 +39,11 @@ namespace Agilent.TMFramework.Connectivity
 
        public static string GetSelectionEntry()
         {
-            string msg = ResMgr.GetString(ResMgr.InterfaceSelectionEntry);
-            return msg;
+            return ResMgr.GetString(ResMgr.InterfaceSelectionEntry);
         }
         public static string GetDescriptionText()
         {
-            string msg = ResMgr.GetString(ResMgr.InterfaceDescriptionText);
-            return msg;
+            return ResMgr.GetString(ResMgr.InterfaceDescriptionText);
         }
 
 
@@ -103,15 +101,13 @@ namespace Agilent.TMFramework.Connectivity
         private static string GetInstanceSelectionEntry(string uniqueId)
         {
             string text = ResMgr.GetString(ResMgr.InstanceSelectionEntry);
-            string str = string.Format(text, uniqueId);
-            return str;
+            return string.Format(text, uniqueId);
         }
 
         private static string GetInstanceDescriptionText(string uniqueId)
         {
             string text = ResMgr.GetString(ResMgr.InstanceDescriptionText);
-            string str = string.Format(text,uniqueId);
-            return str;
+            return string.Format(text,uniqueId);
         }
 
 		public static int GetAutoConfigPriority()
@@ -122,8 +118,7 @@ namespace Agilent.TMFramework.Connectivity
 		// Description optionally appears in the I/O Config tool to provide more information.
         public static string GetInterfaceDescription()
         {
-            string msg = ResMgr.GetString(ResMgr.InterfaceSelectionEntry);
-			return msg;
+            return ResMgr.GetString(ResMgr.InterfaceSelectionEntry);
 		}
 		public static string GetDriverName()
 		{
@@ -173,9 +168,7 @@ namespace Agilent.TMFramework.Connectivity
 
 		public static bool ValidateIntfSection(string intfSectionName, out string[] errorMessageArray )
 		{
-            bool bValid = true;
-
-            System.Collections.ArrayList msgsList = new System.Collections.ArrayList();
+            ArrayList msgsList = new ArrayList();
             errorMessageArray = new string[0];
 
 			using(IoRegistry hardwareRegistry = new IoRegistry())
@@ -196,8 +189,7 @@ namespace Agilent.TMFramework.Connectivity
 			} //using(IoRegistry hardwareRegistry...)
 			m_nbrPxiInterfaces++;
 			errorMessageArray  = (string[])msgsList.ToArray(typeof(string));
-            bValid = (errorMessageArray.Length == 0);
-			return bValid;
+			return errorMessageArray.Length == 0;
 		}
 
 		public static int AutoConfig()
@@ -223,7 +215,7 @@ namespace Agilent.TMFramework.Connectivity
 		}
 		public static int ReadInterfaceEntry (string intfSectionName, out IocInterface info)
 		{
-			int	valid=0;    /* failure value */;
+			int	valid=0;    /* failure value */
 			IocInterfacePxi tempInfo = new IocInterfacePxi(s_defaultInterfaceNumber);
 			using(IoRegistry hardwareRegistry = new IoRegistry())
 			{
@@ -231,7 +223,6 @@ namespace Agilent.TMFramework.Connectivity
 				{
 					if(InterfaceSectionRegistry != null)
 					{
-						string temp = string.Empty;
 						valid = 1;
 						//REQUIRED SICL
 						tempInfo.SiclInterfaceId = InterfaceSectionRegistry.GetValue("Name",string.Empty);
@@ -246,8 +237,7 @@ namespace Agilent.TMFramework.Connectivity
 						{
 							valid = 0;
 						}
-						temp = InterfaceSectionRegistry.GetValue("VISAIntfType","PXI");				
-						tempInfo.VisaInterfaceType =VisaInfo.GetVisaInterfaceType( temp);	
+						tempInfo.VisaInterfaceType =VisaInfo.GetVisaInterfaceType(InterfaceSectionRegistry.GetValue("VISAIntfType","PXI"));
 						if (tempInfo.VisaInterfaceType != VisaInterfaceType.PXI)
 						{
 							valid = 0;
@@ -281,8 +271,7 @@ namespace Agilent.TMFramework.Connectivity
 				result = 1;
 				using(IoRegistry hardwareRegistry = new IoRegistry())
 				{
-                    Boolean newInstrument;
-                    newInstrument = !hardwareRegistry.SubKeyExists(intfSectionName);
+                    bool newInstrument = !hardwareRegistry.SubKeyExists(intfSectionName);
                     using (IoRegistry InterfaceSectionRegistry = hardwareRegistry.CreateSubKey(intfSectionName))
 					{
 						if (InterfaceSectionRegistry != null)
