@@ -7,7 +7,7 @@ namespace Agilent.TMFramework.Connectivity
 	{
 		static bool s_configurePxiIfNoDevices = true;
         static ModInstDiscovery s_modInstDiscovery = new ModInstDiscovery();
-        static int m_nbrPxiInterfaces = 0;
+        static int s_nbrPxiInterfaces = 0;
 		const string s_driverName = "agpxi";
 		const VisaInterfaceType s_visaIntfType = VisaInterfaceType.PXI;
 		const bool s_enableExportDefault = false;
@@ -162,7 +162,7 @@ namespace Agilent.TMFramework.Connectivity
 				} //using (IoRegistry InterfaceSectionRegistry...)
 			} //using(IoRegistry hardwareRegistry...)
 			IocUtility.GenericDeleteInterfaceEntry(intfSectionName);
-			m_nbrPxiInterfaces--;
+			s_nbrPxiInterfaces--;
 			return  1;  // success;
 		}
 
@@ -187,7 +187,7 @@ namespace Agilent.TMFramework.Connectivity
 				} //using (IoRegistry InterfaceSectionRegistry...
 
 			} //using(IoRegistry hardwareRegistry...)
-			m_nbrPxiInterfaces++;
+			s_nbrPxiInterfaces++;
 			errorMessageArray  = (string[])msgsList.ToArray(typeof(string));
 			return errorMessageArray.Length == 0;
 		}
@@ -197,7 +197,7 @@ namespace Agilent.TMFramework.Connectivity
 			{
 				if (s_configurePxiIfNoDevices || (s_modInstDiscovery.DeviceArray.Length > 0))
 				{
-                    if (m_nbrPxiInterfaces == 0)
+                    if (s_nbrPxiInterfaces == 0)
                     {
                         IocInterfacePxi info;
                         GetUnconfiguredInterface( out info);
@@ -283,8 +283,8 @@ namespace Agilent.TMFramework.Connectivity
 							InterfaceSectionRegistry.SetValue("VISAName",pxiInfo.VisaInterfaceId);
 							InterfaceSectionRegistry.SetValue("VISAIntfType",pxiInfo.VisaInterfaceType.ToString());
 							InterfaceSectionRegistry.SetValue("PxiInterfaceNumber",pxiInfo.PxiInterfaceNumber.ToString());
-							byte be = pxiInfo.Exported?(byte)1:(byte)0;   // Best examples still use byte for boolean smaller data type in c#
-							InterfaceSectionRegistry.SetValue("EnableExport",be);
+							byte enableExport = pxiInfo.Exported?(byte)1:(byte)0;   // Best examples still use byte for boolean smaller data type in c#
+							InterfaceSectionRegistry.SetValue("EnableExport",enableExport);
 							if(!string.IsNullOrEmpty(pxiInfo.VisaInterfaceId)) 
 							{
 								IocUtility.AssignVisaInterfaceName(pxiInfo.VisaInterfaceId);
@@ -308,7 +308,7 @@ namespace Agilent.TMFramework.Connectivity
 					} //using (IoRegistry InterfaceSectionRegistry...
                     if (newInstrument)
                     {
-                     	m_nbrPxiInterfaces++;
+                     	s_nbrPxiInterfaces++;
                     }
 				} //using(IoRegistry hardwareRegistry...)
 			}
@@ -335,7 +335,7 @@ namespace Agilent.TMFramework.Connectivity
 		{
             int pxiDevices = s_modInstDiscovery.DeviceArray.Length;
             int nbrIntfs = (pxiDevices > 0) ? 1 : 0;
-            return nbrIntfs - m_nbrPxiInterfaces;
+            return nbrIntfs - s_nbrPxiInterfaces;
 		}
 		public static void GetUnconfiguredInterfaces(out IocInterface[] info)
 		{
@@ -386,7 +386,7 @@ namespace Agilent.TMFramework.Connectivity
 		{
 			AddAliasEntries();
 			AddParamsEntries();
-			m_nbrPxiInterfaces = 0;
+			s_nbrPxiInterfaces = 0;
 			return 1;
 		}
         public static void UninitializeDll()
