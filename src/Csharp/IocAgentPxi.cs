@@ -194,17 +194,15 @@ namespace Agilent.TMFramework.Connectivity
 
 		public static int AutoConfig()
 		{
+			if (s_configurePxiIfNoDevices || (s_modInstDiscovery.DeviceArray.Length > 0))
 			{
-				if (s_configurePxiIfNoDevices || (s_modInstDiscovery.DeviceArray.Length > 0))
-				{
-                    if (s_nbrPxiInterfaces == 0)
-                    {
-                        IocInterfacePxi info;
-                        GetUnconfiguredInterface( out info);
-                        AddInterfaceEntry(info);
-                    }
-				}
-			}//end custom schema
+                if (s_nbrPxiInterfaces == 0)
+                {
+                    IocInterfacePxi info;
+                    GetUnconfiguredInterface( out info);
+                    AddInterfaceEntry(info);
+                }
+			}
 	
 			return  0;
 		}
